@@ -53,6 +53,7 @@ namespace Qualero.LineGene.Server
             InitializeComponent();
 
             taskbarIcon.Icon = GetStopIcon();
+            taskbarIcon.ForceCreate(false);
 
             // 15000 ms gives one scan attempt every 15 seconds.
             ConnectInstrumentTimer.Interval =  15000;

@@ -1,0 +1,11 @@
+using System;
+
+namespace Qualero.LineGene.Commons.Log
+{
+    public interface ILogger
+    {
+        void Debug(string message);
+
+        void Error(Exception ex);
+    }
+}

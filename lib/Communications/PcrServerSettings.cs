@@ -1,0 +1,7 @@
+namespace Qualero.LineGene.Communications
+{
+    public class PcrServerSettings
+    {
+        public int ListenPort { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Qualero.LineGene.Services
+{
+    public interface IThemeNamable
+    {
+        string GetThemeName();
+    }
+}
