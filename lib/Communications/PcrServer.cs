@@ -31,7 +31,7 @@ namespace Qualero.LineGene.Communications
 
         public void Stop()
         {
-            _listener.Stop();
+            _listener?.Stop();
         }
 
         private static void Accept(TcpListener listener)
