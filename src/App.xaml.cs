@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Threading;
+using Qualero.LineGene.Commons.Log;
 using Qualero.LineGene.View;
 using Qualero.LineGene.View.UI.Windows;
 using Qualero.LineGene.Services;
@@ -20,8 +21,8 @@ namespace Qualero.LineGene.Server
             // Initialize default theme.
             InitializeDefaultTheme();
 
-            // Every exception that reaches the dispatcher is marked handled, so the process keeps
-            // running instead of terminating.
+            // Every exception that reaches the dispatcher is logged, shown and marked handled, so the
+            // process keeps running instead of terminating.
             Dispatcher.UnhandledException += Dispatcher_UnhandledException;
             WaitBoxHelper.WaitBoxProvider = () => new WaitBoxWindow();
 
@@ -31,6 +32,8 @@ namespace Qualero.LineGene.Server
 
         private void Dispatcher_UnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
+            GenericLogHelper.Logger.Error(e.Exception);
+            MsgBoxHelper.MsgBox.ShowError(e.Exception.Message);
             e.Handled = true;
         }
 
