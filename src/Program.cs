@@ -28,7 +28,7 @@ namespace Qualero.LineGene.Server
             try
             {
                 logger.Debug("get theme name...");
-                themeName = (ThemeManager.Provider as IThemeNamable).GetThemeName();
+                themeName = ThemeManager.Provider.GetThemeName();
             }
             catch (Exception ex)
             {
@@ -69,7 +69,7 @@ namespace Qualero.LineGene.Server
             }
 
             // Assigned before the App is constructed and run.
-            AppHelper.CurrentTheme = ThemeManager.Provider as IThemeNamable;
+            AppHelper.CurrentTheme = ThemeManager.Provider;
 
             logger.Debug("App.Run...");
             _app = new App();
