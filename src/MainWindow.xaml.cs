@@ -161,27 +161,27 @@ namespace Qualero.LineGene.Server
         {
             try
             {
-                IList<MyInstrument> l = new List<MyInstrument>();
+                IList<MyInstrument> instruments = new List<MyInstrument>();
                 foreach (KeyValuePair<string, Qualero.LineGene.Services.IInstrument> item in PcrInstruments.InstrumentDic)
                 {
-                    MyInstrument v = new MyInstrument();
-                    v.SerialNo = item.Value.SerialNo;
+                    MyInstrument instrument = new MyInstrument();
+                    instrument.SerialNo = item.Value.SerialNo;
 
                     if (item.Value.IsBusy == true)
                     {
-                        v.InstrumentState = I18nHelper.GetMessage("MainWindow.InstrumentBusy");
+                        instrument.InstrumentState = I18nHelper.GetMessage("MainWindow.InstrumentBusy");
                     }
                     else
                     {
-                        v.InstrumentState = I18nHelper.GetMessage("MainWindow.InstrumentFree");
+                        instrument.InstrumentState = I18nHelper.GetMessage("MainWindow.InstrumentFree");
                     }                    
 
-                    v.ConnectionTime = item.Value.ConnectionTime.ToString("yyyy-MM-dd HH:mm:ss");
-                    l.Add(v);
+                    instrument.ConnectionTime = item.Value.ConnectionTime.ToString("yyyy-MM-dd HH:mm:ss");
+                    instruments.Add(instrument);
                 }
                 // A new list is bound on every refresh. Any failure while building it leaves the
                 // grid empty rather than partly filled.
-                gridInstrument.ItemsSource = l;
+                gridInstrument.ItemsSource = instruments;
             }
             catch (Exception)
             {
@@ -194,16 +194,16 @@ namespace Qualero.LineGene.Server
             gridUsers.Dispatcher.Invoke(
                 new Action(() =>
                 {
-                    IList<MyUser> l = new List<MyUser>();
+                    IList<MyUser> users = new List<MyUser>();
                     foreach (var item in UpperConnectionManager._conns)
                     {
-                        MyUser v = new MyUser();
-                        v.UserName = item.UserName;
-                        v.UserLoginTime = item.UserLoginTime.ToString("yyyy-MM-dd HH:mm:ss");
-                        v.UserIP = item.RemoteAddress;
-                        l.Add(v);
+                        MyUser user = new MyUser();
+                        user.UserName = item.UserName;
+                        user.UserLoginTime = item.UserLoginTime.ToString("yyyy-MM-dd HH:mm:ss");
+                        user.UserIP = item.RemoteAddress;
+                        users.Add(user);
                     }
-                    gridUsers.ItemsSource = l;
+                    gridUsers.ItemsSource = users;
                 }));
         }
 
